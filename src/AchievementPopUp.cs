@@ -33,8 +33,8 @@ public class AchievementPopUp : MonoBehaviour
 	{
 		if (Utils.IsPlatformAndroidAmazon() || Utils.IsPlatformPC())
 		{
-			// Subscribes only on these platforms, so elsewhere UnlockAchievement finds no listener
-			// and rolls back pending.
+			// Subscribes only on these platforms; SocialManager listens everywhere and finishes the
+			// unlock.
 			AchievementManager.onUnlockAchievement += OnUnlocked;
 		}
 	}

@@ -220,7 +220,7 @@ public class MetaManager : MonoBehaviour
     }
     public void ResetAdTime() { adTimerS = 0; }
 
-    public void TrackEvent(string category, string action, string label, long value) {
+    public void TrackEvent(string category, string action, string label = "", long value = 0) {
 		if (null != loadManagerInstance) {
 			GoogleAnalyticsV4 analytics = loadManagerInstance.GoogleAnalyticsInstance;
 			if (null != analytics) {
@@ -273,7 +273,7 @@ public class MetaManager : MonoBehaviour
         int totalLevels = stageList.GetLength();
 
         // Calculate the percentage complete
-        float percentageIsComplete = GetCompletionPercentage(stageList, totalLevels);
+        float percentageIsComplete = GetCompletionPercentage(stageList, totalLevels, player);
 
 
         // If the player is at least 50% complete
@@ -307,7 +307,7 @@ public class MetaManager : MonoBehaviour
                 {
                     tempStageListPrevSubTree = subTreePrevNodeList[ii].GetStageList();
                     int tempTotalLevels = tempStageListPrevSubTree.GetLength();
-                    float tempPercentComplete = GetCompletionPercentage(tempStageListPrevSubTree, tempTotalLevels);
+                    float tempPercentComplete = GetCompletionPercentage(tempStageListPrevSubTree, tempTotalLevels, player);
 
                     if (tempPercentComplete >= 0.50f)
                         boolList.Add(true);
@@ -343,7 +343,7 @@ public class MetaManager : MonoBehaviour
     /// <summary>
     /// Helper function to get the completion percentage of the current stage list 
     /// </summary>
-    private float GetCompletionPercentage(StageList stageList, int totalLevels)
+    private float GetCompletionPercentage(StageList stageList, int totalLevels, MetaPlayer player)
     {
         // Counts the number of stages we have completed
         int stageCompletedCount = 0;
@@ -352,7 +352,6 @@ public class MetaManager : MonoBehaviour
         for (int i = 0; i < totalLevels; ++i)
         {
             string name = stageList.GetNameAtIndex(i);
-            // This reads the player field, not the player parameter of the callers.
             int completionStatus = player.GetLevelCompletionStatus(name);
 
             if (MetaPlayer.LEVEL_COMPLETE_AT_UNDER_PAR == completionStatus || MetaPlayer.LEVEL_COMPLETE_OVER_PAR == completionStatus)

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GamePlayBlock : MonoBehaviour
+{
+	public bool IsGoalBlock;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Held by a loaded stage; StageList.isStageLoaded looks for it.
+/// </summary>
+public class GamePlayManager : MonoBehaviour
+{
+}

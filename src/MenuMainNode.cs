@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MenuMainNode : MonoBehaviour
+{
+	protected virtual void Start()
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public class MenuMainOptionsMenu : MenuMainNode
+{
+	public const string SAVE_MUSIC = "Music Save";
+}

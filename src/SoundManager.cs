@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour
+{
+	public bool SoundEnabled { get; set; }
+}
