@@ -127,6 +127,27 @@ public class AchievementTests : SceneTest
 	}
 
 	[Fact]
+	public void ThePinNudgeAndRemoveCountersUnlockAtTheirThresholds()
+	{
+		MetaPlayer player = MetaPlayer.Create(false);
+		List<Achievement> handedOn = Listen();
+		for (int i = 0; i < 74; ++i)
+		{
+			player.IncrementTotalPinsUsed();
+			player.IncrementTotalBlocksNudged();
+			player.IncrementTotalBlocksRemoved();
+		}
+		AchievementManager.CheckNudgeBlocksAchievement(player);
+		Assert.Empty(handedOn);
+
+		player.IncrementTotalBlocksNudged();
+		AchievementManager.CheckUsePinsAchievement(player);
+		AchievementManager.CheckNudgeBlocksAchievement(player);
+		AchievementManager.CheckRemoveBlocksAchievement(player);
+		Assert.Equal(new[] { Achievement.Use50Pins, Achievement.Nudge75Blocks, Achievement.Remove25Blocks }, handedOn);
+	}
+
+	[Fact]
 	public void AnUnlockIsHandedOnOnceWhilePendingAndAFailedReportLeavesItLocked()
 	{
 		List<Achievement> handedOn = Listen();

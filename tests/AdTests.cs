@@ -99,6 +99,15 @@ public class AdTests : SceneTest
 	}
 
 	[Fact]
+	public void QuittingWithAnAdWaitingReportsIt()
+	{
+		Start().GetAdManager().RequestInterstitial();
+		Application.Quit();
+
+		Assert.Contains("Analytics event: Ads / App Close with Waiting Ad / ", log.ToString());
+	}
+
+	[Fact]
 	public void APurchaseIsRefusedWhileARestoreIsPendingAndTheOtherWayRound()
 	{
 		MetaManager metaManager = Start();

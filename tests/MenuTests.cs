@@ -58,6 +58,17 @@ public class MenuTests : SceneTest
 	}
 
 	[Fact]
+	public void TheFullscreenSettingIsKeptByTheLoadManager()
+	{
+		MetaManager metaManager = Start();
+		metaManager.SetFullscreen(false);
+		Assert.False(Screen.fullScreen);
+		Assert.False(metaManager.GetIsFullscreen());
+		metaManager.SetFullscreen(true);
+		Assert.True(metaManager.GetIsFullscreen());
+	}
+
+	[Fact]
 	public void TheGoalBlockLeavesADashedPathAndAResetKeepsOnePreviousPath()
 	{
 		Start();
