@@ -14,6 +14,7 @@ public class AchievementItem : MonoBehaviour
 
 	private static readonly Color unlockedColor = new Color(0, 0, 0);
 	private static readonly Color lockedColor = new Color(0.6313726f, 0.6313726f, 0.6313726f);
+	private Material iconMaterial;
 
 	public void RefreshAchievementData()
 	{
@@ -23,9 +24,10 @@ public class AchievementItem : MonoBehaviour
 			description.text = AchievementUtil.GetLocalizedDescription(achievement);
 			title.color = unlockedColor;
 			description.color = unlockedColor;
-			// Each refresh builds a new material so the icon texture is not shared with other rows
-			// through one material.
-			icon.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+			// Each refresh builds a new material, in place of the previous one, so the icon texture is
+			// not shared with other rows through one material.
+			Destroy(iconMaterial);
+			icon.material = iconMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 			icon.material.mainTexture = AchievementUtil.GetIcon(achievement);
 			icon.alpha = 1.0f;
 		}
@@ -35,7 +37,8 @@ public class AchievementItem : MonoBehaviour
 			description.text = AchievementUtil.GetLocalizedDescription(achievement);
 			title.color = lockedColor;
 			description.color = lockedColor;
-			icon.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+			Destroy(iconMaterial);
+			icon.material = iconMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 			icon.material.mainTexture = AchievementUtil.GetIcon(achievement);
 			// Locked rows keep the real name, description and icon but are greyed and drawn at
 			// quarter opacity.

@@ -39,6 +39,11 @@ public class AchievementPopUp : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		AchievementManager.onUnlockAchievement -= OnUnlocked;
+	}
+
 	void OnUnlocked(Achievement achievement)
 	{
 		queue.Add(achievement);

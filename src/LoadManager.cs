@@ -25,6 +25,11 @@ public class LoadManager : MonoBehaviour
 		SoomlaStore.Initialize();
 	}
 
+	void OnDestroy()
+	{
+		StoreEvents.OnSoomlaStoreInitialized -= OnStoreInitialized;
+	}
+
 	void OnStoreInitialized()
 	{
 		StoreAvailable = true;

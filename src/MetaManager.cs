@@ -1012,8 +1012,8 @@ public class MetaPlayer
             return;
             
         int completionStatus = GetLevelCompletionStatus(levelName);
-	    // A level completed at or under par is never downgraded to over par.
-	    if (completionStatus != LEVEL_COMPLETE_AT_UNDER_PAR)
+	    // A level completed at or under par is never downgraded to over par, and a level counts once.
+	    if (completionStatus != LEVEL_COMPLETE_AT_UNDER_PAR && completionStatus != LEVEL_COMPLETE_OVER_PAR)
 	    {
 	        SaveManager.Set<int>(LEVEL_COMPLETION_STATUS + levelName, LEVEL_COMPLETE_OVER_PAR);
 	        IncrementTotalLevelsCompleted();
@@ -1027,11 +1027,13 @@ public class MetaPlayer
             return;
             
         int completionStatus = GetLevelCompletionStatus(levelName);
-	    // The totals increase only the first time a level reaches at or under par.
+	    // The totals increase only the first time a level reaches at or under par; a level already
+	    // completed over par is counted as completed already.
 	    if (completionStatus != LEVEL_COMPLETE_AT_UNDER_PAR)
 	    {
 	        SaveManager.Set<int>(LEVEL_COMPLETION_STATUS + levelName, LEVEL_COMPLETE_AT_UNDER_PAR);
-	        IncrementTotalLevelsCompleted();
+	        if (completionStatus != LEVEL_COMPLETE_OVER_PAR)
+	            IncrementTotalLevelsCompleted();
 	        IncrementTotalLevelsCompletedAtUnderPar();
 	    }
     }

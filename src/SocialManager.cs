@@ -12,6 +12,11 @@ public class SocialManager : MonoBehaviour
 		Social.localUser.Authenticate(OnAuthenticated);
 	}
 
+	void OnDestroy()
+	{
+		AchievementManager.onUnlockAchievement -= OnUnlockAchievement;
+	}
+
 	void OnAuthenticated(bool success)
 	{
 		if (success)

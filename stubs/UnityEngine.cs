@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine), the host program that runs the game's scripts: not Unity's
 // code, only the members the scripts call. It keeps the scene's objects and sends the messages Unity sends
-// (Awake, OnEnable, Start, Update, coroutines, LateUpdate, OnApplicationQuit). Host is the stand-in's own.
+// (Awake, OnEnable, Start, Update, coroutines, LateUpdate, OnApplicationQuit, OnDestroy). Host is the
+// stand-in's own.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,6 +75,10 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
+			if (obj == null)
+			{
+				return;
+			}
 			GameObject gameObject = obj as GameObject;
 			if (gameObject != null)
 			{
@@ -81,14 +86,28 @@ namespace UnityEngine
 				foreach (GameObject g in gameObject.Tree())
 				{
 					GameObject.all.Remove(g);
+					if (!g.destroyed)
+					{
+						g.components.OfType<MonoBehaviour>().ToList().ForEach(SendOnDestroy);
+					}
 					g.destroyed = true;
 				}
 			}
 			else if (obj is Component)
 			{
 				((Component)obj).gameObject.components.Remove((Component)obj);
+				SendOnDestroy(obj as MonoBehaviour);
 			}
 			obj.destroyed = true;
+		}
+
+		// Unity sends OnDestroy to the behaviours that were woken.
+		private static void SendOnDestroy(MonoBehaviour behaviour)
+		{
+			if (behaviour != null && behaviour.awoken && !behaviour.destroyed)
+			{
+				behaviour.Send("OnDestroy");
+			}
 		}
 
 		public static void DestroyImmediate(Object obj)

@@ -68,6 +68,24 @@ public class AchievementTests : SceneTest
 	}
 
 	[Fact]
+	public void AReloadedSceneLeavesOnlyItsOwnListenersToShowAndReportUnlocks()
+	{
+		Start();
+		AchievementPopUp popUp = Find<AchievementPopUp>();
+		Host.Clear();
+		Start();
+		AchievementManager.UnlockAchievement(Achievement.UnderPar);
+
+		Assert.Equal("", popUp.label.text);
+		Assert.False(popUp.tweenIn.enabled);
+		Assert.Equal("Under Par", Find<AchievementPopUp>().label.text);
+		System.Reflection.FieldInfo field = typeof(AchievementManager).GetField("onUnlockAchievement",
+			System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+		System.Delegate listeners = (System.Delegate)field.GetValue(null);
+		Assert.Equal(2, listeners.GetInvocationList().Length);
+	}
+
+	[Fact]
 	public void TheMenuListsUnlockedRowsFirstByTimeInBlackThenLockedOnesGreyInEnumOrder()
 	{
 		MetaManager metaManager = Start();

@@ -34,6 +34,13 @@ public class SaveTests : SceneTest
 		Assert.Equal(MetaPlayer.LEVEL_COMPLETE_AT_UNDER_PAR, player.GetLevelCompletionStatus("a"));
 		Assert.Equal(1, player.GetTotalLevelsCompleted());
 		Assert.Equal(1, player.GetTotalLevelsCompletedAtUnderPar());
+
+		player.SetLevelCompletedOverPar("b");
+		player.SetLevelCompletedOverPar("b");
+		Assert.Equal(2, player.GetTotalLevelsCompleted());
+		player.SetLevelCompletedAtUnderPar("b");
+		Assert.Equal(2, player.GetTotalLevelsCompleted());
+		Assert.Equal(2, player.GetTotalLevelsCompletedAtUnderPar());
 	}
 
 	[Fact]
