@@ -44,14 +44,14 @@ public class AchievementManager
 		{
 			lock (achievementData)
 			{
-				foreach (UnityEngine.SocialPlatforms.IAchievement pa in achievements)
+				foreach (UnityEngine.SocialPlatforms.IAchievement platformAchievement in achievements)
 				{
 					Achievement achievement;
-					if (AchievementUtil.TryGet(pa.id, out achievement))
+					if (AchievementUtil.TryGet(platformAchievement.id, out achievement))
 					{
-						AchievementData atd = achievementData[achievement];
-						atd.completed = pa.completed;
-						atd.unlockTime = pa.lastReportedDate;
+						AchievementData data = achievementData[achievement];
+						data.completed = platformAchievement.completed;
+						data.unlockTime = platformAchievement.lastReportedDate;
 					}
 				}
 			}
