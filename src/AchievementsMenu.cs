@@ -39,7 +39,7 @@ public class AchievementsMenu : MenuMainNode
 		{
 			Achievement achievement = (Achievement)achievements.GetValue(i);
 			GameObject achievementItemGo = NGUITools.AddChild(scrollViewTable.gameObject, achievementItemPrefab);
-			AchievementItem achievementItem = achievementItemGo.gameObject.GetComponent<AchievementItem>();
+			AchievementItem achievementItem = achievementItemGo.GetComponent<AchievementItem>();
 			achievementItem.achievement = achievement;
 		}
 		
