@@ -359,7 +359,7 @@ public class MetaManager : MonoBehaviour
         }
 
         // Return the percent that we are complete
-        return ((float)stageCompletedCount / (float)totalLevels);
+        return ((float)stageCompletedCount / totalLevels);
     }
 
 
@@ -651,7 +651,7 @@ public class MetaManager : MonoBehaviour
 	void OnAdLoadFailed()
     {
 		// Pull the ad timer back so that a new ad is polled for later
-        adTimerS = Mathf.Min(adTimerS, Mathf.Max(90f, 0.0f));
+        adTimerS = Mathf.Min(adTimerS, 90f);
     }
 
 
